@@ -1,0 +1,60 @@
+using System.Management.Automation;
+using Alachisoft.NCache.Automation.Util;
+
+namespace Alachisoft.NCache.Automation.ToolsParametersBase
+{
+    /// <summary>
+    /// Parameters for resuming data persistence on a cache.
+    /// </summary>
+    public class ResumeNCacheDataPersistenceParameters : ParameterBase
+    {
+
+        private string _cacheServer = string.Empty;
+        /// <summary>
+        /// -1 marks the port as not given; the 8250 named in the help text is not stored here.
+        /// </summary>
+        private int _port = -1;
+        private string _cacheName = string.Empty;
+
+        /// <summary>
+        ///  Name of the target cache.
+        /// </summary>
+        [Parameter(Position = 0, Mandatory = true, ValueFromPipelineByPropertyName = true, ValueFromPipeline = true, HelpMessage = "Specifies the name of the cache for which cache will be registered. ")]
+        [ValidateNotNullOrEmpty]
+        [CLIArgument("cn", "cache-name", "Specifies the name of the cache.", false, true)]
+        public string CacheName
+        {
+            get { return _cacheName; }
+            set { _cacheName = value; }
+        }
+
+
+
+
+
+        /// <summary>
+        ///  List of server hosting cache.
+        /// </summary>
+        [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true, ValueFromPipeline = true, HelpMessage = "Specifies the NCache server names/ips where Cache should be configured, seperated by commas e.g. 203.0.113.10, 203.0.113.9")]
+        [ValidateNotNullOrEmpty]
+        [CLIArgument("s", "server", "Specifies a server name where the NCache service is running. The default is the local machine.", null, false)]
+        public string Servers
+        {
+            // Holds the raw comma-separated text, with the CLI name "server" in the singular.
+            get { return _cacheServer; }
+            set { _cacheServer = value; }
+        }
+
+        /// <summary>
+        ///  Port at which the corresponding server is listening.
+        /// </summary>
+        [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true, ValueFromPipeline = true, HelpMessage = "Specifies the port on which NCache server is listening. Default port is 8250.")]
+        [CLIArgument("p", "port", "Specifies the port on which NCache server is listening. Default port is 8250.", null, false)]
+        public int Port
+        {
+            get { return _port; }
+            set { _port = value; }
+        }
+
+    }
+}
