@@ -1,13 +1,10 @@
 using System;
 using System.IO;
-using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
 using Alachisoft.NCache.NActivateCommon;
-using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Common.Licensing;
-using Alachisoft.NCache.Common.Licensing.Logging;
 using Alachisoft.NCache.Common.ErrorHandling;
 
 namespace Alachisoft.NCache.Activate
