@@ -1,18 +1,12 @@
 using System;
 using System.Management.Automation;
 using System.Collections;
-using Alachisoft.NCache.Tools.ExitCodes;
 using Alachisoft.NCache.Tools.Common;
-using Alachisoft.NCache.Automation.Exceptions;
-using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Common.Logger;
 using Alachisoft.NCache.Licensing;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Management.Management;
-using Alachisoft.NCache.ServiceControl;
 using Alachisoft.NCache.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsBase

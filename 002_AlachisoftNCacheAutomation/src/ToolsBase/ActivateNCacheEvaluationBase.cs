@@ -1,14 +1,9 @@
-using Alachisoft.NCache.Automation.Exceptions;
-using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Common; 
-using Alachisoft.NCache.Common.Util;
 using Alachisoft.NCache.Licensing;
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Management.Management;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.ServiceControl;
 using Alachisoft.NCache.Tools.Common; 
 
 

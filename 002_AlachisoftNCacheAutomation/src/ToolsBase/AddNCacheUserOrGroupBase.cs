@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alachisoft.NCache.ServiceControl;
 using System.Management.Automation;
-using System.Text.RegularExpressions;
 using Alachisoft.NCache.Tools.Common;
-using Alachisoft.NCache.Common.Util;
 
 using Alachisoft.NCache.Common;
 
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Config;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Automation.ToolsOutput;

@@ -1,32 +1,14 @@
 using System;
 using System.Management.Automation;
-using Alachisoft.NCache.Config;
-using Alachisoft.NCache.Config.Dom;
-using Alachisoft.NCache.Config.NewDom;
 
-using Alachisoft.NCache.Common;
-
-using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.Tools.Util;
-using Alachisoft.NCache.Tools.Common;
-using System.ServiceProcess;
 using ncache = Alachisoft.NCache.Web.Caching;
-using storage = Alachisoft.NCache.Storage;
-using System.Security.Principal;
-using System.Security.AccessControl;
-using System.Runtime.CompilerServices;
 
-using Alachisoft.NCache.Caching.DataGrouping;
 using Alachisoft.NCache.Runtime;
 
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Runtime.Caching;
-using Alachisoft.NCache.Runtime.Dependencies;
 using Alachisoft.NCache.Web.Caching;
-using Alachisoft.NCache.Web.Management;
-using Alachisoft.NCache.Web.Security;
 
 namespace Alachisoft.NCache.Automation.ToolsBase
 {

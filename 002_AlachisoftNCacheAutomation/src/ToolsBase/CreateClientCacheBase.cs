@@ -5,11 +5,9 @@ using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
 
 using Alachisoft.NCache.Common;
-using System.IO;
 using Alachisoft.NCache.Common.Configuration;
 using Alachisoft.NCache.Common.Enum;
 using Alachisoft.NCache.Config.Dom;
-using Alachisoft.NCache.Config.NewDom;
 using System.Text.RegularExpressions;
 using Alachisoft.NCache.Tools.Common;
 using Alachisoft.NCache.Automation.Util;

@@ -4,7 +4,6 @@ using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.Util;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Tools.Common;
-using Alachisoft.NCache.Web.Util;
 using Alachisoft.NCache.Automation.Util;
 
 namespace Alachisoft.NCache.Automation.ToolsBase
@@ -13,7 +12,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
     /// Cmdlet that deactivates the licence, either through a remote NCache service or on the local
     /// machine.
     /// </summary>
-    [Cmdlet(VerbsCommon.Unregister, "NCache")]
+    [Cmdlet(VerbsLifecycle.Unregister, "NCache")]
     public class DeactivateNCacheBase : ToolsParametersBase.DeactivateNCacheParameters, IConfiguration
     {
         private NCacheRPCService NCache = new NCacheRPCService("");

@@ -1,13 +1,10 @@
 using System;
-using Alachisoft.NCache.ServiceControl;
 using Alachisoft.NCache.Tools.Common;
 using Alachisoft.NCache.Common;
-using Alachisoft.NCache.Common.Util;
 
 
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.Common.Enum;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using System.Management.Automation;
 using Alachisoft.NCache.Automation.Util;

@@ -4,7 +4,6 @@ using System.Management.Automation;
 using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.Common.Util;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.Util;

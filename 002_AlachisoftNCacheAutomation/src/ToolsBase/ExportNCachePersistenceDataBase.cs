@@ -6,18 +6,11 @@ using System.Threading;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Common.DataPersistence;
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.Common.Util;
 using Alachisoft.NCache.Config.NewDom;
-using Alachisoft.NCache.Management.Statistics.LowLevelStats;
-using Alachisoft.NCache.Common.ErrorHandling;
 using Alachisoft.NCache.Tools.Common;
-using Runspace = System.Management.Automation.Runspaces.Runspace;
-using RunspaceFactory = System.Management.Automation.Runspaces.RunspaceFactory;
-using System.IO;
 
 namespace Alachisoft.NCache.Automation.ToolsBase
 {
@@ -26,7 +19,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
     /// its progress until it reaches 100% or the user cancels.
     /// </summary>
     [Cmdlet(VerbsData.Export, "NCachePersistenceData")]
-    class ExportNCachePersistenceDataBase : ExportNCachePersistenceDataParameters, IConfiguration
+    public class ExportNCachePersistenceDataBase : ExportNCachePersistenceDataParameters, IConfiguration
     {
         private NCacheRPCService NCache = new NCacheRPCService("");
         private string _userName = string.Empty;

@@ -1,32 +1,14 @@
 using System;
 using System.Management.Automation;
 using System.Collections.Generic;
-using System.IO;
 using System.Collections;
-using Alachisoft.NCache.Config;
-using Alachisoft.NCache.Config.Dom;
 using Alachisoft.NCache.Config.NewDom;
-using Alachisoft.NCache.Web.Management;
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Common;
-using Alachisoft.NCache.Common.DataStructures.Clustered;
-using Alachisoft.NCache.Caching.DataGrouping;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.Tools.Util;
-using Alachisoft.NCache.Tools.Common;
-using System.ServiceProcess;
-using ncache = Alachisoft.NCache.Web.Caching;
-using storage = Alachisoft.NCache.Storage;
-using System.Security.Principal;
-using System.Security.AccessControl;
-using System.Runtime.CompilerServices;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Common.DataPersistence;
-using Alachisoft.NCache.Common.Enum;
-using Alachisoft.NCache.ServiceControl;
-using Alachisoft.NCache.Serialization.Surrogates;
 
 namespace Alachisoft.NCache.Automation.ToolsBase
 {
@@ -35,7 +17,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
     /// progress until the job reports 100 percent or Ctrl+C is pressed.
     /// </summary>
     [Cmdlet(VerbsData.Import, "NCachePersistenceData")]
-    class ImportNCachePersistenceDataBase : ImportNCachePersistenceDataParameters, IConfiguration
+    public class ImportNCachePersistenceDataBase : ImportNCachePersistenceDataParameters, IConfiguration
     {
         private NCacheRPCService NCache = new NCacheRPCService("");
         private static IOutputConsole logProvider;

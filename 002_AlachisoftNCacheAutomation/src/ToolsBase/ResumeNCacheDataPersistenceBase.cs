@@ -2,23 +2,14 @@ using System;
 using System.Collections;
 using System.Management.Automation;
 
-using Alachisoft.NCache.Automation;
-using Alachisoft.NCache.Auth.Config;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 
-using Alachisoft.NCache.Caching;
-using Alachisoft.NCache.Config;
 using Alachisoft.NCache.Config.NewDom;
-using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Common.Net;
-using Alachisoft.NCache.Common.Configuration;
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
-using Alachisoft.NCache.ServiceControl;
-using Alachisoft.NCache.Tools;
-using Alachisoft.NCache.Tools.CommandLineArguments;
 using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsBase

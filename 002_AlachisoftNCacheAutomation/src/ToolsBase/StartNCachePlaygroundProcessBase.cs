@@ -1,15 +1,12 @@
 using System;
 
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Serialization.Formatters;
-using Alachisoft.NCache.Caching.Queries;
-using Alachisoft.NCache.Caching.Queries.Filters;
-using Alachisoft.NCache.ServiceControl;
+using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Common;
 using System.Management.Automation;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Automation.ToolsOutput;
-using Alachisoft.NCache.Tools.CommandLineArguments;
+using Alachisoft.NCache.Tools.Common;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 
 namespace Alachisoft.NCache.Automation.ToolsBase

@@ -4,12 +4,9 @@ using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Common;
-using Alachisoft.NCache.Config.NewDom;
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Management.Management;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Runtime.Exceptions;
-using Alachisoft.NCache.Serialization.Surrogates;
 using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsBase

@@ -6,11 +6,9 @@ using Alachisoft.NCache.Automation.ToolsOutput;
 using Alachisoft.NCache.Automation.ToolsParametersBase;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Common;
-using Alachisoft.NCache.Config.NewDom;
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Management.Util;
-using Alachisoft.NCache.Runtime.Exceptions;
 using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsBase

@@ -6,7 +6,6 @@ using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Config.NewDom;
 using Alachisoft.NCache.Management;
-using Alachisoft.NCache.Management.Management;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Runtime.Exceptions;
 using Alachisoft.NCache.Tools.Common;

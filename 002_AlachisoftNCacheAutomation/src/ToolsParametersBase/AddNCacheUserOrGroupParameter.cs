@@ -1,6 +1,4 @@
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Tools.Common;
-using System.Linq;
 using System.Management.Automation;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase

@@ -2,7 +2,6 @@ using System.Management.Automation;
 using System.Text;
 using Alachisoft.NCache.Automation.ToolsOutput;
 using System.Reflection;
-using Alachisoft.NCache.Tools.Common;
 using System.Linq;
 using Alachisoft.NCache.Automation.Util;
 using Alachisoft.NCache.Automation.NetCore.Util;

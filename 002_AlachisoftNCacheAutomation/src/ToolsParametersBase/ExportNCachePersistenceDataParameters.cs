@@ -1,6 +1,5 @@
 using System.Management.Automation;
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {

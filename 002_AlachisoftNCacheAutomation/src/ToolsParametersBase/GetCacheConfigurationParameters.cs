@@ -1,6 +1,5 @@
 using System;
 using Alachisoft.NCache.Automation.Util;
-using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {

@@ -1,4 +1,3 @@
-using System.Management.Automation;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Alachisoft.NCache.Automation.Util;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase

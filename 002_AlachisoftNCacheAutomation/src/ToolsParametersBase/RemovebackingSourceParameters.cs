@@ -1,6 +1,5 @@
 using Alachisoft.NCache.Automation.Util;
 using System;
-using System.Management.Automation;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {

@@ -1,6 +1,5 @@
 using Alachisoft.NCache.Automation.Util;
 using System.Management.Automation;
-using Alachisoft.NCache.Tools.Common;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {
