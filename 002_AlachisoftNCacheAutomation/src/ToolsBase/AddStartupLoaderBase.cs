@@ -186,6 +186,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 if (!ValidateParameters())
                 {
+                    _isSuccessfull = false;
                     return;
                 }
 
