@@ -106,7 +106,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 {
                     // An exception thrown here goes to the catch below, so UpdateSecurity is not
                     // reached and the server's security map stays unchanged.
-                    UserVerfication.VerifyUserInConfig(securityMap, _adminName, _adminPassword, securityMap.DomainController.DomainControllerName, securityMap.DomainController.Port, securityMap.SecondaryDomainController.DomainControllerName, securityMap.SecondaryDomainController.Port);
+                    UserVerfication.VerifyUserInConfig(securityMap, _adminName, _adminPassword, securityMap.DomainController.DomainControllerName, securityMap.DomainController.Port, securityMap.SecondaryDomainController?.DomainControllerName, securityMap.SecondaryDomainController?.Port ?? 0);
                     securityMap.Enabled = true;
                     // The admin name and password are sent in encrypted form, not as plain text.
                     cacheServer.UpdateSecurity(securityMap, EncryptionUtil.Encrypt(_adminName), EncryptionUtil.Encrypt(_adminPassword), WriteCredentialsToServiceConfig);
