@@ -131,7 +131,7 @@ namespace Tests
         [Fact]
         public void A7_LogWritesTheDataAsText()
         {
-            Assert.Equal(0, Run(out string output, Good("-log")));
+            Assert.Equal(0, Run(out string output, "-log", "-k", Key, "-f", "John", "-l", "Smith", "-e", "john@example.com", "-v", "Production"));
             Assert.Contains("Activation data is successfully logged.", output);
             Assert.DoesNotContain("refused", output);
             Assert.Contains("UserInfo.FirstName: John", File.ReadAllText(Path.Combine(_folder, "activation-data.log")));

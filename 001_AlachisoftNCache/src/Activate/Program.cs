@@ -87,10 +87,9 @@ namespace Alachisoft.NCache.Activate
                     return -1;
 
                 bool IgnoreVMArg = false, CreateLogArg = false;
-                // The first pass reads only the -i and -log switches, starting at index 1, because
-                // they decide whether the admin check below is skipped. The main loop reads them
-                // again and ignores them.
-                for (int ix = 1; ix < args.Length; ix++)
+                // The first pass reads only the -i and -log switches, because they decide whether
+                // the admin check below is skipped. The main loop reads them again and ignores them.
+                for (int ix = 0; ix < args.Length; ix++)
                 {
                     string arg = string.Empty;
                     arg = args[ix];
