@@ -212,6 +212,23 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void AddTestDataWhereSecurityIsOnStoresOnlyForRightCredentials()
+        {
+            using ModuleSession s = new ModuleSession();
+            string credentials = SecurityCmdletTests.Credentials;
+            s.Run(credentials + "Enable-NCacheSecurity -Server 127.0.0.1 -AdminCredentials $c");
+
+            string text = s.Run(credentials + "Add-TestData -CacheName pcache -Server 127.0.0.1 -ItemCount 3 -DataSize 8 -Credentials $bad");
+            Assert.DoesNotContain("New cache count", text);
+            Assert.Contains(s.Errors, e => e.StartsWith("ERROR: \"pcache\" cache: "));
+            Assert.Empty(CacheServer.Load("127.0.0.1").Caches["pcache"].Items);
+
+            text = s.Run(credentials + "Add-TestData -CacheName pcache -Server 127.0.0.1 -ItemCount 3 -DataSize 8 -Credentials $c");
+            Assert.Contains("New cache count :      3", text);
+            Assert.Equal(3, CacheServer.Load("127.0.0.1").Caches["pcache"].Items.Count);
+        }
+
         [Theory]
         [InlineData("-Server 127.0.0.1 -AbsoluteExpiration 14", "Error: Absolute expiration cannot be less than 15.")]
         [InlineData("-Server cachehost", "Error: Invalid Server IP. cachehost")]

@@ -11,7 +11,7 @@ namespace Tests
     /// </summary>
     public class SecurityCmdletTests
     {
-        private const string Credentials = "$c = New-Object System.Management.Automation.PSCredential('admin', (ConvertTo-SecureString 'Admin#123' -AsPlainText -Force)); "
+        internal const string Credentials = "$c = New-Object System.Management.Automation.PSCredential('admin', (ConvertTo-SecureString 'Admin#123' -AsPlainText -Force)); "
             + "$bad = New-Object System.Management.Automation.PSCredential('admin', (ConvertTo-SecureString 'wrong' -AsPlainText -Force)); ";
         private const string John = "-UserOrGroupName john -UserOrGroupDN 'CN=john,CN=Users,DC=example,DC=com' -DomainController dc1.example.com";
         private const string Admins = "-UserOrGroupName CacheAdmins -UserOrGroupDN 'CN=CacheAdmins,CN=Users,DC=example,DC=com' -DomainController dc1.example.com";
@@ -161,6 +161,9 @@ namespace Tests
             Assert.Contains("Info: User admin has been removed successfully from 127.0.0.1.", text);
             Assert.False(Map("127.0.0.1").Enabled);
             Assert.Empty(Map("127.0.0.1").Administrator.Users);
+
+            Run(session, "Remove-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName pcache-stopped -UserOrGroupName john");
+            Assert.Equal("Error: There are no users or groups in the security administrators list to remove.", session.Errors.Last());
         }
     }
 }

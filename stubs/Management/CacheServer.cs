@@ -402,7 +402,7 @@ namespace Alachisoft.NCache.Management
         public Config.Dom.CacheServerConfig GetCacheConfiguration(string cacheId)
         {
             CacheServerConfig config = GetNewConfiguration(cacheId);
-            return config == null ? null : new Config.Dom.CacheServerConfig { Security = config.CacheSettings.Security };
+            return config == null ? null : new Config.Dom.CacheServerConfig { Security = config.CacheSettings.Security ?? new Config.Dom.Security { Users = new User[0], Groups = new Group[0] } };
         }
 
         /// <summary>

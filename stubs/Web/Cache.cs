@@ -1,15 +1,18 @@
 // Stand-in for the client API of the caches: it opens a cache that runs on one of the given
 // servers (this machine when none is given) and works on the cache's items in the cache server
-// stand-in's state. Inserts are kept until the count is read or the cache is disposed, then stored
-// on every server that holds the cache's items.
+// stand-in's state; where the server's security is on, only for the node's administrators and the
+// users and groups in the cache's security lists. Inserts are kept until the count is read or the
+// cache is disposed, then stored on every server that holds the cache's items.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Management;
 using Alachisoft.NCache.Management.ServiceControl;
 using Alachisoft.NCache.Runtime;
 using Alachisoft.NCache.Runtime.Dependencies;
+using Alachisoft.NCache.Runtime.Exceptions;
 using Alachisoft.NCache.Web.Security;
 
 namespace Alachisoft.NCache.Web.Caching
@@ -29,6 +32,10 @@ namespace Alachisoft.NCache.Web.Caching
                     CacheServer cacheServer = (CacheServer)new NCacheRPCService(server.Name).GetCacheServer(TimeSpan.FromSeconds(30));
                     if (cacheServer.IsRunning(cacheId))
                     {
+                        if (cacheServer.IsSecurityEnabled() && !Permits(cacheServer, server.Name, cacheId, initParams?.PrimaryUserCredentials))
+                        {
+                            throw new SecurityException("The given credentials may not use cache '" + cacheId + "' on this server.");
+                        }
                         return new Cache(cacheServer, cacheId);
                     }
                 }
@@ -37,6 +44,21 @@ namespace Alachisoft.NCache.Web.Caching
                 }
             }
             throw new Exception("No server is available on which cache '" + cacheId + "' runs.");
+        }
+
+        /// <summary>
+        /// True when the credentials are those of one of the node's administrators, or of a user or
+        /// member of a group in the cache's own security lists.
+        /// </summary>
+        private static bool Permits(CacheServer cacheServer, string server, string cacheId, SecurityParams credentials)
+        {
+            if (cacheServer.Authorize(EncryptionUtil.Encrypt(credentials?.UserID), EncryptionUtil.Encrypt(credentials?.Password)))
+            {
+                return true;
+            }
+            Config.Dom.Security security = cacheServer.GetCacheConfiguration(cacheId).Security;
+            return (security.Users ?? new User[0]).Cast<IAdmin>().Concat(security.Groups ?? new Group[0])
+                .Any(identity => identity != null && UserVerfication.IsAdmin(identity.DN, server, credentials?.UserID, credentials?.Password));
         }
     }
 
