@@ -51,12 +51,14 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void NewClientCacheReadsAConfigurationFileAndRefusesAWrongExtension()
+        [Theory]
+        [InlineData("<Storage><Type>heap</Type><Size>256</Size></Storage>", 256)]
+        [InlineData("", 1024)]
+        public void NewClientCacheReadsAConfigurationFileAndRefusesAWrongExtension(string storage, long size)
         {
             using ModuleSession s = new ModuleSession();
             string xml = "<configuration><CacheServerConfig><CacheSettings><CacheTopology><CacheType>client-cache</CacheType></CacheTopology>"
-                + "<Storage><Type>heap</Type><Size>256</Size></Storage></CacheSettings></CacheServerConfig></configuration>";
+                + storage + "</CacheSettings></CacheServerConfig></configuration>";
             string file = Path.Combine(s.Home, "client.ncconf");
             File.WriteAllText(file, xml);
             File.WriteAllText(file + ".txt", xml);
@@ -67,7 +69,7 @@ namespace Tests
 
             string text = s.Run("New-ClientCache -CacheName clusteredcache -Server 127.0.0.1 -ClientCacheName cc1 -Path '" + file + "'");
             Assert.Contains("Client cache successfully created.", text);
-            Assert.Equal(256, Config("127.0.0.3", "cc1").CacheSettings.Storage.Size);
+            Assert.Equal(size, Config("127.0.0.3", "cc1").CacheSettings.Storage.Size);
         }
 
         [Fact]

@@ -161,7 +161,8 @@ namespace Tests
                 ("Suspend-NCacheDataPersistence -CacheName nosuch", "Specified cache is not registered on the server"),
                 ("Export-NCachePersistenceData -CacheName localcache -UNCPath '" + export + "'", "Error: Export is not supported for local-cache topology."),
                 ("Export-NCachePersistenceData -CacheName clusteredcache -UNCPath '" + export + "'", "Error: Specified cache is not peristence cache."),
-                ("Import-NCachePersistenceData -CacheName localcache -UNCPath '" + export + "'", "Error: Import is not supported for local-cache topology.")
+                ("Import-NCachePersistenceData -CacheName localcache -UNCPath '" + export + "'", "Error: Import is not supported for local-cache topology."),
+                ("Export-NCachePersistenceData -CacheName pcache -UNCPath '" + Path.Combine(session.Home, "missing", "out.json") + "'", "Could not complete operation on")
             };
             session.Run("Export-NCachePersistenceData -CacheName pcache -UNCPath '" + export + "'");
             foreach ((string script, string error) in cases)

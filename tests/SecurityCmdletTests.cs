@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Alachisoft.NCache.Common;
 using Alachisoft.NCache.Management;
@@ -39,7 +40,8 @@ namespace Tests
 
             string text = Run(session, "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Admin " + John + " -EnableSecurity No; "
                 + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Admin " + Admins + " -EnableSecurity Yes; "
-                + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName clusteredcache " + John + " -EnableSecurity No");
+                + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName 'clusteredcache,pcache-stopped' " + John + " -EnableSecurity No; "
+                + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName 'clusteredcache,pcache-stopped' " + Admins + " -EnableSecurity No");
 
             Assert.Contains("Successfully verified using primary controller", text);
             Assert.Contains("Info: NCache security successfully enabled on 127.0.0.1.", text);
@@ -48,8 +50,27 @@ namespace Tests
             Assert.True(map.Enabled);
             Assert.Contains(map.Administrator.Users, u => u.Id == "john" && u.DN == "CN=john,CN=Users,DC=example,DC=com");
             Assert.Contains(map.Administrator.Groups, g => g.Id == "CacheAdmins");
-            Assert.Equal(new[] { "john" }, CacheIds("127.0.0.1", "clusteredcache"));
-            Assert.Equal(new[] { "john" }, CacheIds("127.0.0.2", "clusteredcache"));
+            Assert.Equal(new[] { "john", "CacheAdmins" }, CacheIds("127.0.0.1", "clusteredcache"));
+            Assert.Equal(new[] { "john", "CacheAdmins" }, CacheIds("127.0.0.2", "pcache-stopped"));
+        }
+
+        [Fact]
+        public void AMissingAdministratorListTakesTheIdentityOfItsOwnKind()
+        {
+            using ModuleSession session = new ModuleSession();
+            string sample = "\"Users\": [ { \"Id\": \"admin\", \"DN\": \"CN=admin,CN=Users,DC=example,DC=com\" } ]";
+            File.WriteAllText(Path.Combine(session.Home, "127.0.0.1.json"), session.State("127.0.0.1.json").Replace(sample, "\"Users\": null, \"Groups\": [ { \"Id\": \"CacheAdmins\", \"DN\": \"CN=CacheAdmins,CN=Users,DC=example,DC=com\" } ]"));
+            File.WriteAllText(Path.Combine(session.Home, "127.0.0.2.json"), session.State("127.0.0.2.json").Replace(sample, "\"Users\": null, \"Groups\": null"));
+
+            string text = Run(session, "Remove-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Admin -UserOrGroupName CacheAdmins; "
+                + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Admin " + John + " -EnableSecurity No; "
+                + "Add-NCacheUserOrGroup -Server 127.0.0.2 -AdminCredentials $c -AccessLevel Admin -UserOrGroupName admin -UserOrGroupDN 'CN=admin,CN=Users,DC=example,DC=com' -DomainController dc1.example.com -EnableSecurity No");
+
+            Assert.Contains("Info: Group CacheAdmins has been removed successfully from 127.0.0.1.", text);
+            Assert.Empty(session.Errors);
+            Assert.Equal(new[] { "john" }, Map("127.0.0.1").Administrator.Users.Select(u => u.Id));
+            Assert.Empty(Map("127.0.0.1").Administrator.Groups);
+            Assert.Equal(new[] { "admin" }, Map("127.0.0.2").Administrator.Users.Select(u => u.Id));
         }
 
         [Fact]
@@ -149,7 +170,8 @@ namespace Tests
         public void RemovingTheLastAdministratorDisablesSecurityOnlyWhenAllowed()
         {
             using ModuleSession session = new ModuleSession();
-            Run(session, "Enable-NCacheSecurity -Server 127.0.0.1 -AdminCredentials $c");
+            Run(session, "Enable-NCacheSecurity -Server 127.0.0.1 -AdminCredentials $c; "
+                + "Add-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName clusteredcache " + Admins + " -EnableSecurity No");
 
             Run(session, "Remove-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Admin -UserOrGroupName admin -DisableSecurity No");
             Assert.Equal("Error: Failed to remove user admin because this user is the last user in the security administrators list and removing it would disable security on the server.", Assert.Single(session.Errors));
@@ -161,6 +183,10 @@ namespace Tests
             Assert.Contains("Info: User admin has been removed successfully from 127.0.0.1.", text);
             Assert.False(Map("127.0.0.1").Enabled);
             Assert.Empty(Map("127.0.0.1").Administrator.Users);
+
+            text = Run(session, "Remove-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName 'clusteredcache,pcache' -UserOrGroupName CacheAdmins");
+            Assert.Contains("Info: Group CacheAdmins has been removed successfully from 127.0.0.2.", text);
+            Assert.Empty(CacheIds("127.0.0.1", "clusteredcache"));
 
             Run(session, "Remove-NCacheUserOrGroup -Server 127.0.0.1 -AdminCredentials $c -AccessLevel Cache -CacheName pcache-stopped -UserOrGroupName john");
             Assert.Equal("Error: There are no users or groups in the security administrators list to remove.", session.Errors.Last());

@@ -70,7 +70,7 @@ namespace Alachisoft.NCache.LoaderDaemon
             try
             {
                 string location, assemblyName;
-                location = args.RequestingAssembly.Location;
+                location = args.RequestingAssembly?.Location ?? string.Empty;
                 if (location.Contains($"ncache{System.IO.Path.DirectorySeparatorChar}deploy"))
                 {
                     assemblyName = System.IO.Path.GetDirectoryName(location);

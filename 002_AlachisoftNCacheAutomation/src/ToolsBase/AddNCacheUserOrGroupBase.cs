@@ -34,8 +34,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         private string[] servers;
         private string[] caches;
         /// <summary>
-        /// Cleared at the start of each AddUserTask run so entries from an earlier server do not
-        /// carry over into the next one.
+        /// Cleared at the start of each AddUserTask run and of each AddUser or AddGroup call, so
+        /// entries from an earlier server or cache do not carry over into the next one.
         /// </summary>
         private List<User> _newUsers = new List<User>();
         private List<Group> _newGroups = new List<Group>();
@@ -59,7 +59,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 OutputProvider.WriteErrorLine("Error: Server not specified.");
                 return false;
             }
-            servers = Server.Split(',');
+            servers = Server.Split(',', StringSplitOptions.TrimEntries);
             if (AccessLevel == null)
             {
                 OutputProvider.WriteErrorLine("Error: Access Level not specified.");
@@ -217,9 +217,16 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 else if (AccessLevel == AccessLevelSecurity.Cache)
                 {
                     // The first cache with no configuration stops the loop, and caches listed
-                    // after it are not handled.
+                    // after it are not handled. Each cache is read from the server named by the
+                    // caller, as the cluster loops below move to other nodes.
+                    string server = NCache.ServerName;
+                    ICacheServer namedServer = cacheServer;
+                    SecurityConfig namedSecurityConfig = securityConfig;
                     foreach (string cache in caches)
                     {
+                        NCache.ServerName = server;
+                        cacheServer = namedServer;
+                        securityConfig = namedSecurityConfig;
                         CacheServerConfig serverConfig = cacheServer.GetNewConfiguration(cache);
                         if (serverConfig == null)
                         {
@@ -239,8 +246,6 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                                 foreach (Alachisoft.NCache.Common.Net.Address address in serverConfig.CacheDeployment.Servers.GetAllConfiguredNodes())
                                 {
                                     NCache.ServerName = address.IpAddress.ToString();
-                                    // This replaces cacheServer, so later caches in the loop are
-                                    // registered through the last node contacted.
                                     cacheServer = NCache.GetCacheServer(TimeSpan.FromSeconds(30), true);
                                     securityConfig = cacheServer.GetSecurityMap();
                                     UpdateLdap(securityConfig);
@@ -405,6 +410,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
         private CacheServerConfig AddUser(CacheServerConfig serverConfig)
         {
+            _newUsers.Clear();
             _newUsers.Add(new Common.User(UserOrGroupName, UserOrGroupDN));
             if (serverConfig.CacheSettings.Security.Users == null || serverConfig.CacheSettings.Security.Users.Length == 0)
             {
@@ -432,9 +438,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     users[j] = new Common.User();
                     if (enu.Current != null) users[j].Id = ((User)enu.Current).Id;
                     if (enu.Current != null) users[j].DN = ((User)enu.Current).DN;
-                    // Only _newUsers[0] is checked, and the comparison is case-sensitive, unlike
-                    // GetIdentity.
-                    if (users[j].Id != null && _newUsers[0].Id.ToString() == users[j].Id)
+                    // Only _newUsers[0] is checked, without regard to case, as in GetIdentity.
+                    if (users[j].Id != null && string.Equals(_newUsers[0].Id, users[j].Id, StringComparison.OrdinalIgnoreCase))
                         throw new Exception("New user name already exist.");
                     j++;
                 }
@@ -454,6 +459,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
         private CacheServerConfig AddGroup(CacheServerConfig serverConfig)
         {
+            _newGroups.Clear();
             _newGroups.Add(new Group(UserOrGroupName, UserOrGroupDN));
             if (serverConfig.CacheSettings.Security.Groups == null || serverConfig.CacheSettings.Security.Groups.Length == 0)
             {
@@ -479,8 +485,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     groups[j] = new Group();
                     if (enu.Current != null) groups[j].Id = ((Group)enu.Current).Id;
                     if (enu.Current != null) groups[j].DN = ((Group)enu.Current).DN;
-                    // The comparison is exact and case-sensitive against the first new group only.
-                    if (groups[j].Id != null && _newGroups[0].Id.ToString() == groups[j].Id)
+                    // The first new group is compared without regard to case, as in GetIdentity.
+                    if (groups[j].Id != null && string.Equals(_newGroups[0].Id, groups[j].Id, StringComparison.OrdinalIgnoreCase))
                         throw new Exception("New group already exist.");
                     j++;
                 }
@@ -510,11 +516,10 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             // update below runs outside it.
             lock (_syncSecurityMap)
             {
-                users = securityConfig.Administrator.Users;
-                groups = securityConfig.Administrator.Groups;
+                // A missing list counts as empty, so the identity joins the list of its own kind.
+                users = securityConfig.Administrator.Users ?? new User[0];
+                groups = securityConfig.Administrator.Groups ?? new Group[0];
 
-                // A null Users array skips the user branch and falls through to the group branch,
-                // which also runs when groups is non-null.
                 if (!isGroup && users != null)
                 {
                     _newUsers.Add(new Common.User(UserOrGroupName, UserOrGroupDN));
@@ -591,10 +596,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 NCache.Port = Port;
 
                 cacheServer = NCache.GetCacheServer(TimeSpan.FromSeconds(30), true);
-                // A null server is only reported; the next calls on cacheServer would then throw.
+                // A null server is reported and skipped.
                 if (cacheServer == null)
                 {
                     OutputProvider.WriteErrorLine("Error: NCache service could not be contacted on server.");
+                    continue;
                 }
 
                 if (!VerifyAdminCredentials())
@@ -631,7 +637,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 OutputProvider.WriteLine("Do you want to enable security as well (Y or N)?");
 
-                input = Console.ReadLine();
+                input = Console.ReadLine() ?? string.Empty;
             }
 
             // An empty answer leaves EnableSecurity null, which counts as no. This also holds when

@@ -301,8 +301,10 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
                     if (config.CacheSettings.CacheType == "clustered-cache")
                     {
-                        // Each node gets its own connection. A failure on one node is printed and
-                        // recorded, and the loop moves on to the next node.
+                        // Each node gets its own connection, so the first server's is released. A
+                        // failure on one node is printed and recorded, and the loop moves on to the
+                        // next node.
+                        cacheServer.Dispose();
                         foreach (Address address in config.CacheDeployment.Servers.GetAllConfiguredNodes())
                         {
                             // This rewrites NCache.ServerName, so after the loop it names the last

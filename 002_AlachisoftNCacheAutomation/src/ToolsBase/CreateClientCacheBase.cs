@@ -87,7 +87,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             }
 
             // A size of -1 means it was not given. Without a config file it defaults to 1024. With
-            // a file, the size is taken from the file later on.
+            // a file, the size is taken from the file later on, or defaults there.
             if(string.IsNullOrEmpty(Path))
             {
                 if(Size == -1)
@@ -209,11 +209,14 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         }
                     }
 
-                    // A size given on the command line wins over the one in the file.
+                    // A size given on the command line wins over the one in the file; with
+                    // neither, the default of 1024 is used.
                     if(Size == -1)
                     {
                         if(clientCacheConfig.CacheSettings.Storage != null)
                             Size = clientCacheConfig.CacheSettings.Storage.Size;
+                        else
+                            Size = 1024;
                     }
                 }
 

@@ -37,7 +37,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 OutputProvider.WriteErrorLine("Error: Server not specified.");
                 return false;
             }
-            servers = Server.Split(',');
+            servers = Server.Split(',', StringSplitOptions.TrimEntries);
             return true;
         }
 
@@ -122,6 +122,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 if (cacheServer == null)
                 {
                     OutputProvider.WriteErrorLine("Error: NCache service could not be contacted on server.");
+                    continue;
                 }
 
                 if (!VerifyAdminCredentials())

@@ -37,9 +37,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 return false;
             }
 
-            // The pieces are used exactly as split, with no trimming, so "a, b" gives the server
-            // names "a" and " b".
-            this.servers = this.Server.Split(',');
+            // The pieces are trimmed, so "a, b" gives the server names "a" and "b".
+            this.servers = this.Server.Split(',', StringSplitOptions.TrimEntries);
             return true;
         }
 

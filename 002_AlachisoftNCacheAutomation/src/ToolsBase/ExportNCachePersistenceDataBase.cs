@@ -90,14 +90,19 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
             Alachisoft.NCache.Config.NewDom.CacheDataPersistence persistenceSettings = null;
 
-            // Checks every listed server. It leaves cacheServer set to the last connection
-            // obtained and persistenceSettings taken from that server's configuration. It throws
-            // when no connection was obtained, or when the cache is missing, local, or not a
-            // persistence cache.
+            // Checks the listed servers in turn. It leaves cacheServer set to the first server
+            // that passes and persistenceSettings taken from that server's configuration, and
+            // returns an empty name when none passes. It throws when no connection was obtained,
+            // or when the cache is missing, local, or not a persistence cache.
             string migrationOperationServerName = exportUtil.ValidateWriteAccessAndConfiguration(ref cacheServer, servers,
-                ref persistenceSettings);
+                ref persistenceSettings, NCache.Port);
 
             operationServerName = migrationOperationServerName;
+            // Each failure was already printed.
+            if (operationServerName == string.Empty)
+            {
+                return false;
+            }
 
                 // The same call starts either an export or a type listing; ShowAllTypes chooses
                 // which.
@@ -220,6 +225,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             Console.CancelKeyPress += ClosePowershell;
             OutputProvider = new PowerShellOutputConsole(this);
         }
+
+        protected override void EndProcessing()
+        {
+            Console.CancelKeyPress -= ClosePowershell;
+        }
     }
 
     class ExportUtil
@@ -271,18 +281,18 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         }
 
         public string ValidateWriteAccessAndConfiguration(ref ICacheServer cacheServer, ArrayList servers,
-            ref Config.NewDom.CacheDataPersistence persistenceSettings)
+            ref Config.NewDom.CacheDataPersistence persistenceSettings, long port)
         {
             string operationServerName = string.Empty;
 
             CacheServerConfig configLocal;
             int exceptionCounter = 0;
 
-            // Does not stop at the first success. Unreachable servers are reported only as verbose
-            // output and are not counted as failures.
+            // Stops at the first success. Unreachable servers are reported only as verbose output
+            // and are not counted as failures.
             foreach (var targetMigrationServer in servers)
             {
-                NCacheRPCService NCache = new NCacheRPCService(targetMigrationServer.ToString());
+                NCacheRPCService NCache = new NCacheRPCService(targetMigrationServer.ToString()) { Port = port };
                 
                      try
                     {
@@ -304,8 +314,10 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         OutputProvider.WriteErrorLine("Could not complete operation on " + NCache.ServerName +
                                                       " because of the following error: " + e.Message);
                         // Counts write-access failures, which includes a connection that came back
-                        // null. The configuration checks below are skipped for this server.
+                        // null. The configuration checks below are skipped for this server, and its
+                        // connection is released.
                         exceptionCounter++;
+                        cacheServer?.Dispose();
                         continue;
                     }
 
@@ -328,6 +340,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                                             ToolsUtil.GetStoreDisplayName("distributed-cache-persistence", "").ToLower() + ".");
                     }
                     persistenceSettings = configLocal.CacheSettings.DataPersistence;
+                    break;
                 }
             }
 
@@ -339,7 +352,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             }
 
             // Empty when every listed server failed the write check. For example, 3 servers with 3
-            // failures give "". Otherwise the result is the last server that passed.
+            // failures give "". Otherwise the result is the first server that passed.
             return servers.Count == exceptionCounter ? String.Empty : operationServerName;
         }
     }

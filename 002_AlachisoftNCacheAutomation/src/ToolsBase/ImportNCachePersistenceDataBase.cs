@@ -118,12 +118,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             csvConfig.ColumnDelimeter = Delimeter.Comma;
             csvConfig.TextQualifier = "'";
 
-            // Counts only servers that fail the read-access check. Servers that cannot be
-            // contacted are skipped without counting.
+            // Counts the servers that fail the read-access check or cannot be contacted.
             int count = 0;
             foreach (object server in list)
             {
-                NCacheRPCService service = new NCacheRPCService(server.ToString());
+                NCacheRPCService service = new NCacheRPCService(server.ToString()) { Port = NCache.Port };
                 try
                 {
                     cacheServer = service.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);
@@ -131,6 +130,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 catch (Exception ex)
                 {
                     WriteVerbose(String.Format("NCache service could not be contacted on server.Due to: {0}", ex.ToString()));
+                    count++;
                     continue;
                 }
                 try
@@ -144,6 +144,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 {
                     OutputProvider.WriteErrorLine("Could not complete operation on " + service.ServerName + " because of the following error: " +  ex.Message);
                     count++;
+                    cacheServer?.Dispose();
                     continue;
                     
                 }
@@ -198,8 +199,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 throw new Exception("NCache service could not be contacted on specified servers.");
             }
 
-            // Every listed server failed the read-access check, and each failure was already
-            // printed.
+            // Every listed server failed the read-access check or could not be contacted, and each
+            // read-access failure was already printed.
             if (list.Count  == count ) //if all nodes gave error.. return false
             {
                 return false;
@@ -289,6 +290,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         {
             Console.CancelKeyPress += new ConsoleCancelEventHandler(ClosePowershell);
             OutputProvider = new PowerShellOutputConsole(this);
+        }
+
+        protected override void EndProcessing()
+        {
+            Console.CancelKeyPress -= ClosePowershell;
         }
 
         #endregion

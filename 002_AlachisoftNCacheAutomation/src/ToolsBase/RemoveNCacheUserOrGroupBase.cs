@@ -43,8 +43,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// </summary>
         private List<string> _identitiesToremove = new List<string>();
         /// <summary>
-        /// Checks the required input and splits the comma-separated server and cache lists. Entries
-        /// are not trimmed. Cache names are required and split only at the Cache access level.
+        /// Checks the required input and splits the comma-separated server and cache lists. Server
+        /// names are trimmed. Cache names are required and split only at the Cache access level.
         /// </summary>
         public bool ValidateParameters()
         {            
@@ -59,7 +59,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 return false;
             }
 
-            servers = Server.Split(',');
+            servers = Server.Split(',', StringSplitOptions.TrimEntries);
 
                 if (AccessLevel == null)
                 {
@@ -410,9 +410,9 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
                         foreach (string user in _identitiesToremove)
                         {
-                            if (!RemoveIdentityById(users, user))
+                            if (users == null || !RemoveIdentityById(users, user))
                             {
-                                if (!RemoveIdentityById(groups, user))
+                                if (groups == null || !RemoveIdentityById(groups, user))
                                 {
                                     OutputProvider.WriteErrorLine("Error: User or Group does not exist.");
                                     return;
@@ -431,8 +431,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                             }
                         }
 
-                        users = oldUsersList.ToArray();
-                        groups = oldGroupsList.ToArray();
+                        users = (oldUsersList != null) ? oldUsersList.ToArray() : new User[0];
+                        groups = (oldGroupsList != null) ? oldGroupsList.ToArray() : new Group[0];
 
                         securityConfig.Administrator.Users = users;
                         securityConfig.Administrator.Groups = groups;
@@ -492,9 +492,9 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
         /// <summary>
         /// Validates once, then handles each server in turn. For each server, _dn comes from the
-        /// first admin user or group; at cache level it falls back to the cache's own list. The
-        /// command stops when neither has any entry. Cache level processes only the first server,
-        /// because the cache path already pushes the config to every configured node.
+        /// first admin user or group; at cache level it falls back to the first listed cache's own
+        /// list. The command stops when neither has any entry. Cache level processes only the first
+        /// server, because the cache path already pushes the config to every configured node.
         /// </summary>
         public void RemoveNCacheUserOrGroup()
         {
@@ -511,6 +511,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 if (cacheServer == null)
                 {
                     OutputProvider.WriteErrorLine("Error: NCache service could not be contacted on server.");
+                    continue;
                 }
                 // Checked after connecting, inside the loop. A failure here ends the whole
                 // command, not just the current server.
@@ -527,10 +528,10 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 {
                     if (AccessLevel == AccessLevelSecurity.Cache)
                     {
-                        Config.Dom.CacheServerConfig cacheConfig = cacheServer.GetCacheConfiguration(CacheName);
-                        if (cacheConfig.Security.Users != null && cacheConfig.Security.Users.Length != 0)
+                        Config.Dom.CacheServerConfig cacheConfig = cacheServer.GetCacheConfiguration(caches[0]);
+                        if (cacheConfig?.Security?.Users != null && cacheConfig.Security.Users.Length != 0)
                             _dn = ToolsUtil.GetDNOfUser(cacheConfig.Security.Users[0]);
-                        else if (cacheConfig.Security.Groups != null && cacheConfig.Security.Groups.Length != 0)
+                        else if (cacheConfig?.Security?.Groups != null && cacheConfig.Security.Groups.Length != 0)
                             _dn = ToolsUtil.GetDNOfGroup(cacheConfig.Security.Groups[0]);
                         else
                         {
@@ -562,7 +563,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             if (DisableSecurity == null)
             {
                 OutputProvider.WriteLine("Please note that removing the last user or group from the security administrators list will result in disabling security on the server. Do you want to proceed with the removal? (Y or N)?");
-                choice = Console.ReadLine();
+                choice = Console.ReadLine() ?? string.Empty;
             }
             if (choice.ToLower() == "y" || choice.ToLower() == "yes")
                 DisableSecurity = BinaryChoice.Yes;

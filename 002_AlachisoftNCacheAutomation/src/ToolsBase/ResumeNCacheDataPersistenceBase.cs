@@ -82,7 +82,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             // not a persistence store ends the command with an exception.
             foreach (object obj in list)
             {
-                NCacheRPCService client = new NCacheRPCService(obj.ToString());
+                NCacheRPCService client = new NCacheRPCService(obj.ToString()) { Port = this.NCache.Port };
                 try
                 {
                     this.cacheServer = client.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);
@@ -123,7 +123,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 foreach (Address ipAddress in activeNodes)
                 {
-                    NCacheRPCService client = new NCacheRPCService(ipAddress.IpAddress.ToString());
+                    NCacheRPCService client = new NCacheRPCService(ipAddress.IpAddress.ToString()) { Port = this.NCache.Port };
                     try
                     {
                         this.cacheServer = client.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);

@@ -86,7 +86,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
             foreach (object server in serversList)
             {
-                NCacheRPCService newNCache = new NCacheRPCService(server.ToString());
+                NCacheRPCService newNCache = new NCacheRPCService(server.ToString()) { Port = NCache.Port };
                 try
                 {
                     // A server that cannot be reached within 30 seconds is skipped silently. A
@@ -131,7 +131,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 foreach (Address node in nodes)
                 {
-                    NCacheRPCService nCache = new NCacheRPCService(node.IpAddress.ToString());
+                    NCacheRPCService nCache = new NCacheRPCService(node.IpAddress.ToString()) { Port = NCache.Port };
                     try
                     {
                         cacheServer = nCache.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);

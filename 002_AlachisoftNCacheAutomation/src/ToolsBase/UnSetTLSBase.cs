@@ -81,13 +81,16 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 foreach (Object server in servers)
                 {
-                    NCacheRPCService newNCache = new NCacheRPCService(server.ToString());
+                    using NCacheRPCService newNCache = new NCacheRPCService(server.ToString());
 
                     try
                     {
                         // Credentials are encrypted before being sent. A node is added to the
                         // removed list only when this call returns without an exception.
-                        newNCache.GetCacheServer(new TimeSpan(0, 0, 0, 30), true).UnRegisterTLS(EncryptionUtil.Encrypt(UserId), EncryptionUtil.Encrypt(Password));
+                        using (ICacheServer cacheServer = newNCache.GetCacheServer(new TimeSpan(0, 0, 0, 30), true))
+                        {
+                            cacheServer.UnRegisterTLS(EncryptionUtil.Encrypt(UserId), EncryptionUtil.Encrypt(Password));
+                        }
                     }
                     catch (Exception e)
                     {

@@ -154,7 +154,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 }
                 catch (Exception ex)
                 {
-                    OutputProvider.WriteErrorLine(ex.InnerException.Message);
+                    OutputProvider.WriteErrorLine((ex.InnerException ?? ex).Message);
                     return;
                 }
                 CacheServerConfig config = cacheServer.GetNewConfiguration(CacheName);
@@ -178,6 +178,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     {
                         server = address.IpAddress.ToString();
                         NCache.ServerName = server;
+                        cacheServer.Dispose();
                         cacheServer = NCache.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);
                         // Each node's own configuration is read again before it is changed, so
                         // each node re-registers its own copy rather than the first server's copy.
@@ -199,6 +200,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             catch (Exception e)
             {
                 OutputProvider.WriteErrorLine("Failed to update cache configuration on '{0}'. ", server);
+                OutputProvider.WriteErrorLine("Error Detail: '{0}'. ", e.Message);
             }
         }
 

@@ -8,22 +8,17 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     /// </summary>
     public class ConfigureMapReduceParameters : ParameterBase
     {
-        /// <summary>
-        /// All backing fields are static. Every instance reads and writes the same storage, so a
-        /// value set for one invocation stays visible to any later instance in the same AppDomain
-        /// until it is overwritten.
-        /// </summary>
-        static string _cacheId = "";
-        static int _maxTasks = 0;
-        static int _chunkSize = 0;
-        static int _queueSize = 0;
-        static int _maxExceptions = 0;
-        static string _server = "";
+        string _cacheId = "";
+        int _maxTasks = 0;
+        int _chunkSize = 0;
+        int _queueSize = 0;
+        int _maxExceptions = 0;
+        string _server = "";
         /// <summary>
         /// -1 lies outside the valid port range of 0 to 65535 and marks the port as not given. The
         /// 8250 default quoted in the help text is not set here.
         /// </summary>
-        static int _port = -1;
+        int _port = -1;
 
         /// <summary>
         /// Position 0 lets the cache name be passed as the first unnamed argument.
