@@ -95,7 +95,7 @@ namespace Alachisoft.NCache.Activate
                     arg = args[ix];
                     if (arg.Equals("/i") || arg.Equals("-i"))
                     {
-                        MachineInfo.IgnodeVM = true;
+                        MachineInfo.IgnoreVM = true;
                         IgnoreVMArg = true;
 
                     }
@@ -110,7 +110,7 @@ namespace Alachisoft.NCache.Activate
                 // to false when its switch is absent.
                 if (IgnoreVMArg == false)
                 {
-                    MachineInfo.IgnodeVM = false;
+                    MachineInfo.IgnoreVM = false;
                 }
                 if (CreateLogArg == false)
                 {
@@ -139,7 +139,7 @@ namespace Alachisoft.NCache.Activate
                 string phone = string.Empty;
                 string mac = string.Empty;
                 string noOfClient = "-1";
-                string deploymentEnviornment = string.Empty;
+                string deploymentEnvironment = string.Empty;
                 bool deactivate = false;
                 bool help = false;
                 bool printLogo = true;
@@ -271,10 +271,10 @@ namespace Alachisoft.NCache.Activate
                         if (ix + 1 < args.Length)
                             mac = args[++ix];
                     }
-                    else if (arg.Equals("/environment") || arg.Equals("/v") || arg.Equals("-environment") || arg.Equals("-v")) // Depoloyment Environment
+                    else if (arg.Equals("/environment") || arg.Equals("/v") || arg.Equals("-environment") || arg.Equals("-v")) // Deployment Environment
                     {
                         if (ix + 1 < args.Length)
-                            deploymentEnviornment = args[++ix];
+                            deploymentEnvironment = args[++ix];
                     }
                     else if (arg.Equals("/clients") || arg.Equals("/n") || arg.Equals("-clients") || arg.Equals("-n")) // No of client CPUs
                     {
@@ -381,7 +381,7 @@ namespace Alachisoft.NCache.Activate
 
                 if (!deactivate)
                 {
-                    if (string.IsNullOrEmpty(deploymentEnviornment) && !extendLicense)
+                    if (string.IsNullOrEmpty(deploymentEnvironment) && !extendLicense)
                     {
                         System.Console.WriteLine(Environment.NewLine + Common.EMPTY_ENVIRONMENT_ERROR + Environment.NewLine);
                         return -1;
@@ -389,7 +389,7 @@ namespace Alachisoft.NCache.Activate
                     // This also runs when the environment is empty during an extension, so
                     // IsValidEnvironmentName must accept an empty name or extensions will fail
                     // here.
-                    if (!Common.IsValidEnvironmentName(deploymentEnviornment))
+                    if (!Common.IsValidEnvironmentName(deploymentEnvironment))
                     {
                         System.Console.WriteLine(Environment.NewLine + Common.INVALID_ENVIRONMENT_ERROR + Environment.NewLine);
                         return -1;
@@ -405,8 +405,8 @@ namespace Alachisoft.NCache.Activate
                 }
 
                 //set environment if not empty
-                if (!string.IsNullOrEmpty(deploymentEnviornment))
-                    aData.LicenseProperties.DeploymentInfo.Name = deploymentEnviornment;
+                if (!string.IsNullOrEmpty(deploymentEnvironment))
+                    aData.LicenseProperties.DeploymentInfo.Name = deploymentEnvironment;
 
                 // A noOfClient of "-1" is the default when -clients is missing. Convert.ToInt32
                 // throws on non-numeric or out-of-range text, which is reported as a user error.

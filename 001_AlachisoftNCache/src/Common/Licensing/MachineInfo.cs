@@ -13,7 +13,7 @@ namespace Alachisoft.NCache.Common.Licensing
         /// <summary>
         /// Set by -i: activate even on a virtual machine.
         /// </summary>
-        public static bool IgnodeVM { get; set; }
+        public static bool IgnoreVM { get; set; }
 
         /// <summary>
         /// Set by -log: write the activation data as text instead of activating.
