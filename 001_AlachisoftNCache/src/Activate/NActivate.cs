@@ -41,11 +41,10 @@ namespace Alachisoft.NCache.Activate
         {
             try
             {
-                string directoryPath = "";
                 // The install root is the parent of the folder holding this executable. Library
                 // folders are resolved beneath it.
                 string ncDir = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).Parent.FullName;
-                directoryPath = Path.Combine(ncDir, "tools", "libs");
+                string directoryPath = Path.Combine(ncDir, "tools", "libs");
 
                 // The tools/libs folder is used only on platforms other than Windows and Linux.
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
@@ -91,8 +90,7 @@ namespace Alachisoft.NCache.Activate
                 // the admin check below is skipped. The main loop reads them again and ignores them.
                 for (int ix = 0; ix < args.Length; ix++)
                 {
-                    string arg = string.Empty;
-                    arg = args[ix];
+                    string arg = args[ix];
                     if (arg.Equals("/i") || arg.Equals("-i"))
                     {
                         MachineInfo.IgnoreVM = true;
@@ -150,8 +148,7 @@ namespace Alachisoft.NCache.Activate
 
                 for (int ix = 0; ix < args.Length; ix++)
                 {
-                    string arg = string.Empty;
-                    arg = args[ix];
+                    string arg = args[ix];
                     if (arg.Equals("/k") || arg.Equals("-k")) // License Key
                     {
                         if (ix + 1 < args.Length)
@@ -587,8 +584,7 @@ namespace Alachisoft.NCache.Activate
             // When -UpdateMac and -NotUpdateMac are both given, the later one wins.
             for (int ix = 0; ix < args.Length; ix++)
             {
-                string arg = string.Empty;
-                arg = args[ix];
+                string arg = args[ix];
                 if (arg.Equals("/k") || arg.Equals("-k")) // License Key
                 {
                     if (ix + 1 < args.Length)
