@@ -69,24 +69,24 @@ namespace Alachisoft.NCache.LoaderDaemon
         {
             try
             {
-                string location, assemblyName;
+                string location, assemblyFolder;
                 location = args.RequestingAssembly?.Location ?? string.Empty;
                 if (location.Contains($"ncache{System.IO.Path.DirectorySeparatorChar}deploy"))
                 {
-                    assemblyName = System.IO.Path.GetDirectoryName(location);
+                    assemblyFolder = System.IO.Path.GetDirectoryName(location);
                 }
                 else
                 {
                     location = Assembly.GetExecutingAssembly().Location;
                     // Three levels above the executing assembly file, then "lib": for a file in
                     // x/a/b, the folder is x/lib.
-                    assemblyName = System.IO.Path.Combine(System.IO.Directory.GetParent(location).Parent
+                    assemblyFolder = System.IO.Path.Combine(System.IO.Directory.GetParent(location).Parent
                         .Parent.FullName, "lib");
                 }
 
                 // Only the simple name is used, so version and culture in the request are ignored;
                 // a missing file throws and falls to the catch.
-                return Assembly.LoadFrom(System.IO.Path.Combine(assemblyName, new AssemblyName(args.Name).Name + ".dll"));
+                return Assembly.LoadFrom(System.IO.Path.Combine(assemblyFolder, new AssemblyName(args.Name).Name + ".dll"));
             }
             catch (Exception)
             {
