@@ -94,10 +94,9 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             // that passes and persistenceSettings taken from that server's configuration, and
             // returns an empty name when none passes. It throws when no connection was obtained,
             // or when the cache is missing, local, or not a persistence cache.
-            string migrationOperationServerName = exportUtil.ValidateWriteAccessAndConfiguration(ref cacheServer, servers,
+            operationServerName = exportUtil.ValidateWriteAccessAndConfiguration(ref cacheServer, servers,
                 ref persistenceSettings, NCache.Port);
 
-            operationServerName = migrationOperationServerName;
             // Each failure was already printed.
             if (operationServerName == string.Empty)
             {
@@ -267,8 +266,6 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             // NCacheRPCService.
             if (string.IsNullOrEmpty(Servers))
             {
-                servers = new ArrayList();
-
                 NCacheRPCService NCache = new NCacheRPCService("");
                 servers.Add(NCache.ServerName);
             }

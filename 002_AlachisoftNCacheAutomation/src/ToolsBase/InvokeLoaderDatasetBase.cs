@@ -106,7 +106,6 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         passwBytes = EncryptionUtil.Encrypt(Password);
                     }
 
-                    string result = string.Empty;
                     Config.NewDom.CacheServerConfig newdom = cacheServer.GetNewConfiguration(CacheName);
                     Config.NewDom.CacheServerConfig config = cacheServer.GetNewConfiguration(CacheName);
                     ToolsUtil.VerifyClusterConfigurations(config, CacheName);
@@ -144,7 +143,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         }
                     }
                     // The server's reply text is printed as is.
-                    result = cacheServer.InvokeDataset(Dataset, RefreshPreference, CacheName, userIdBytes, passwBytes);
+                    string result = cacheServer.InvokeDataset(Dataset, RefreshPreference, CacheName, userIdBytes, passwBytes);
                     OutputProvider.WriteLine(result);
 
                 }
