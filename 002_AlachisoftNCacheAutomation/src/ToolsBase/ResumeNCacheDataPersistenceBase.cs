@@ -49,18 +49,18 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// <summary>
         /// Finds the first reachable server where the cache is running and takes the active node
         /// list from it, then resumes persistence on each node. Per-node failures are reported,
-        /// recorded in state and turned into one exception at the end.
+        /// recorded in successfullyCompletedOnAllNodes and turned into one exception at the end.
         /// </summary>
         public void ResumePersistence()
         {           
-            bool state = true;
+            bool successfullyCompletedOnAllNodes = true;
             if (!ValidateParameters())
                 return;
             OutputProvider.WriteLine("Resuming persistence on cache '" + this.CacheName + "'." + Environment.NewLine);
             // A Port of -1 means the default: the TCP port when UseTcp is set, otherwise the HTTP
             // port.
             if (this.Port != -1)
-                this.NCache.Port = (long)this.Port;
+                this.NCache.Port = this.Port;
             if (this.Port == -1)
                 this.NCache.Port = this.NCache.UseTcp ? CacheConfigManager.NCacheTcpPort : CacheConfigManager.HttpPort;
             ArrayList list = null;
@@ -77,7 +77,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 list = ToolsUtil.GetServers(this.Servers);
 
             ArrayList activeNodes = new ArrayList();
-            bool flag = false;
+            bool isRunning = false;
             // Unreachable servers are skipped. A reachable server where the cache is missing or is
             // not a persistence store ends the command with an exception.
             foreach (object obj in list)
@@ -103,7 +103,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
                 if (this.cacheServer.IsRunning(this.CacheName))
                 {
-                    flag = true;
+                    isRunning = true;
                     // A local cache runs only on this node, so it is the only one resumed.
                     if (config.CacheSettings.CacheTopology.Topology.Equals("local-cache", StringComparison.OrdinalIgnoreCase))
                     {
@@ -118,31 +118,31 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             }
 
             // If the cache was found running but no active nodes came back, no node is contacted
-            // and state stays true.
+            // and successfullyCompletedOnAllNodes stays true.
             if (activeNodes != null && activeNodes.Count > 0)
             {
-                foreach (Address ipAddress in activeNodes)
+                foreach (Address node in activeNodes)
                 {
-                    NCacheRPCService client = new NCacheRPCService(ipAddress.IpAddress.ToString()) { Port = this.NCache.Port };
+                    NCacheRPCService client = new NCacheRPCService(node.IpAddress.ToString()) { Port = this.NCache.Port };
                     try
                     {
                         this.cacheServer = client.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);
                         this.cacheServer.ResumePersistence(this.CacheName);
-                        OutputProvider.WriteLine("- " + ipAddress.IpAddress.ToString() + ": Successfully completed.");
+                        OutputProvider.WriteLine("- " + node.IpAddress.ToString() + ": Successfully completed.");
                     }
                     catch (Exception ex)
                     {
-                        state = false;
-                        OutputProvider.WriteLine("- " + ipAddress.IpAddress.ToString() + ": ");
+                        successfullyCompletedOnAllNodes = false;
+                        OutputProvider.WriteLine("- " + node.IpAddress.ToString() + ": ");
                         OutputProvider.WriteErrorLine(ex.Message ?? "");
                     }
                 }
             }
-            else if (!flag)
+            else if (!isRunning)
                 throw new Exception("'" + this.CacheName + "' is not running on any server."
                     + "This command is only valid for runnning cache.");
             OutputProvider.WriteLine("");
-            if (state)
+            if (successfullyCompletedOnAllNodes)
                 OutputProvider.WriteLine("Operation succesfully completed on all nodes." + Environment.NewLine);
             else
                 throw new Exception("Operation could not be succesfully completed on all nodes.");

@@ -31,7 +31,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
             CommandLineArgumentParser.CommandLineParser(ref obj, args);
 
-            logProvider = new CommandLineOutputConsole() as IOutputConsole;
+            logProvider = new CommandLineOutputConsole();
             OutputProvider.WriteLine("Done");
         }
 
@@ -53,7 +53,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// </summary>
         public void PausePersistence()
         {
-            bool succesfullyCompletedOnAllNodes = true;
+            bool successfullyCompletedOnAllNodes = true;
             if (!ValidateParameters())
                 return;
             OutputProvider.WriteLine("Suspending persistence on cache '" + CacheName + "'." + Environment.NewLine);
@@ -73,8 +73,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             {
                 cacheServer = NCache.GetCacheServer(new TimeSpan(0,0,0,30), true);
                 serversList = new ArrayList();
-                NCacheRPCService x = new NCacheRPCService(string.Empty);
-                serversList.Add(x.ServerName);
+                NCacheRPCService ncacheRpcService = new NCacheRPCService(string.Empty);
+                serversList.Add(ncacheRpcService.ServerName);
             }
             else
             {
@@ -142,7 +142,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     {
                         // The loop carries on to the other nodes; the overall failure is raised
                         // after all of them have been tried.
-                        succesfullyCompletedOnAllNodes = false;
+                        successfullyCompletedOnAllNodes = false;
                         OutputProvider.WriteLine("- " + node.IpAddress.ToString() + ": ");
                         OutputProvider.WriteErrorLine(e.Message != null ? e.Message : "");
                     }
@@ -152,7 +152,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             else if (!isRunning)
                 throw new Exception("'" + CacheName + "' is not running on any server.This command is only valid for runnning cache.");
             OutputProvider.WriteLine("");
-            if (succesfullyCompletedOnAllNodes)
+            if (successfullyCompletedOnAllNodes)
                 OutputProvider.WriteLine("Operation succesfully completed on all nodes." + Environment.NewLine);
             else
                 throw new Exception("Operation could not be succesfully completed on all nodes." + Environment.NewLine);
