@@ -29,11 +29,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             if (!string.IsNullOrEmpty(this.Server))
             {
                 string[] servers = Server.Split(new char[]{','});
-                for (int mInd = 0; mInd < servers.Length; mInd++)
+                for (int i = 0; i < servers.Length; i++)
                 {
-                    if (!ToolsUtil.IsValidIP(servers[mInd]))
+                    if (!ToolsUtil.IsValidIP(servers[i]))
                     {
-                        this.OutputProvider.WriteErrorLine("Error: Invalid Server IP. {0}", servers[mInd]);
+                        this.OutputProvider.WriteErrorLine("Error: Invalid Server IP. {0}", servers[i]);
                         return false;
                     }
                 }

@@ -178,14 +178,14 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     //Get the cache encryption setting provide if any
                     if (config.CacheSettings.Encryption != null && config.CacheSettings.Encryption.Enabled == true)
                     {
-                        IDictionary encyptionProperties = new Dictionary<string, string>();
-                        encyptionProperties.Add("key", config.CacheSettings.Encryption.Key);
-                        encyptionProperties.Add("provider", config.CacheSettings.Encryption.Provider);
+                        IDictionary encryptionProperties = new Dictionary<string, string>();
+                        encryptionProperties.Add("key", config.CacheSettings.Encryption.Key);
+                        encryptionProperties.Add("provider", config.CacheSettings.Encryption.Provider);
 
-                        IDictionary configProperites = new Dictionary<string, IDictionary>();
-                        configProperites.Add("encryption", encyptionProperties);
+                        IDictionary configProperties = new Dictionary<string, IDictionary>();
+                        configProperties.Add("encryption", encryptionProperties);
                         
-                        cacheEncryptionConfig = new Common.DataPersistence.EncryptionConfiguration(CacheName, configProperites);
+                        cacheEncryptionConfig = new Common.DataPersistence.EncryptionConfiguration(CacheName, configProperties);
                        
                     }
 
@@ -232,7 +232,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     ProgressRecord record = new ProgressRecord(1, "Importing","Progress:");
                     // Only the server-reported percentage advances the loop variable, so the loop
                     // ends once the job reports 100 or more. Polling happens every 5 seconds.
-                    for (int i = 0; i < 100;)
+                    for (int progress = 0; progress < 100;)
                     {
                         // Stops the server-side job before returning so it does not keep running
                         // after the user cancels.
@@ -243,10 +243,10 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                             return;
                         }
 
-                        i = cacheServer.GetMigrationJobPercentage(this.CacheName).Percentage;
+                        progress = cacheServer.GetMigrationJobPercentage(this.CacheName).Percentage;
 
-                        record.PercentComplete = i;
-                        record.StatusDescription = i.ToString() + "%";
+                        record.PercentComplete = progress;
+                        record.StatusDescription = progress.ToString() + "%";
                         WriteProgress(record);
                         System.Threading.Thread.Sleep(5000);
                         

@@ -127,8 +127,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
         public void InitializeCommandLinePrameters(string[] args)
         {
-            object prams = this;
-            CommandLineArgumentParser.CommandLineParser( ref prams, args);
+            object obj = this;
+            CommandLineArgumentParser.CommandLineParser( ref obj, args);
         }
 
         public bool ValidateParameters()
