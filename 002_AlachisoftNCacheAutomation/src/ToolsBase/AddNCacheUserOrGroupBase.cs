@@ -145,8 +145,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         {
             // Start with empty lists; AddUser and AddGroup check duplicates against the first
             // entry of each list.
-            _newUsers.Clear(); ;
-            _newGroups.Clear(); ;
+            _newUsers.Clear();
+            _newGroups.Clear();
 
             // The rights check against the node runs only when the caller was not already found to
             // be an admin of the target entry.
@@ -529,9 +529,9 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         {
                             // The array is copied to a list and rebuilt because arrays have a
                             // fixed length.
-                            var tempSUsers = users.ToList<User>();
-                            tempSUsers.Add(user);
-                            users = tempSUsers.ToArray();
+                            var updatedUsers = users.ToList<User>();
+                            updatedUsers.Add(user);
+                            users = updatedUsers.ToArray();
                         }
                         else
                         {
@@ -548,9 +548,9 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     {
                         if (GetIdentity<Group>(groups, group.Id) == null)
                         {
-                            var tempSU = groups.ToList<Group>();
-                            tempSU.Add(group);
-                            groups = tempSU.ToArray();
+                            var updatedGroups = groups.ToList<Group>();
+                            updatedGroups.Add(group);
+                            groups = updatedGroups.ToArray();
                         }
                         else
                         {
@@ -640,8 +640,8 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 input = Console.ReadLine() ?? string.Empty;
             }
 
-            // An empty answer leaves EnableSecurity null, which counts as no. This also holds when
-            // the switch was given, because input stays empty.
+            // An empty answer leaves EnableSecurity null, which counts as no. When the switch was
+            // given, input stays empty, so the given value is kept.
             if (input.ToLower() == "y" || input.ToLower() == "yes")
             {
                 EnableSecurity = BinaryChoice.Yes;

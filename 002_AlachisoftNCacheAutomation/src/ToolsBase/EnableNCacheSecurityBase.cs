@@ -132,7 +132,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// or an empty administrator list return at once, so the remaining servers are not
         /// processed.
         /// </summary>
-        public void EnableNCacheeSecurity()
+        public void EnableNCacheSecurity()
         {
             if (!ValidateParameters())
             {
@@ -178,24 +178,24 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 {
                     OutputProvider.WriteLine("Info: NCache security successfully enabled on " + server + ".");
                 }
-            };
+            }
         }
         public void InitializeCommandLinePrameters(String[] args)
         {
-            object p = this;
+            object obj = this;
 
-            CommandLineArgumentParser.CommandLineParser(ref p, args);
+            CommandLineArgumentParser.CommandLineParser(ref obj, args);
         }
 
         protected override void BeginProcessing()
         {
             try
             {
-                // The output provider must exist before EnableNCacheeSecurity runs, because every
+                // The output provider must exist before EnableNCacheSecurity runs, because every
                 // message goes through it.
                 OutputProvider = new PowerShellOutputConsole(this);
                 TOOLNAME = "Enable-NCacheSecurity";
-                EnableNCacheeSecurity();
+                EnableNCacheSecurity();
             }
             catch (Exception e)
             {

@@ -41,7 +41,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// <summary>
         /// Names listed here are matched against identity Ids without regard to case.
         /// </summary>
-        private List<string> _identitiesToremove = new List<string>();
+        private List<string> _identitiesToRemove = new List<string>();
         /// <summary>
         /// Checks the required input and splits the comma-separated server and cache lists. Server
         /// names are trimmed. Cache names are required and split only at the Cache access level.
@@ -147,7 +147,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
             try
             {
-                _identitiesToremove.Add(this.UserOrGroupName);
+                _identitiesToRemove.Add(this.UserOrGroupName);
 
                 cacheServer.IsSecurityEnabled();
                 SecurityConfig oldSecurityConfig = cacheServer.GetSecurityMap();
@@ -180,14 +180,14 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     // caches handled before it stay changed.
                     foreach (string cacheName in caches)
                     {
-                        CacheServerConfig oldNewConfiguration = cacheServer.GetNewConfiguration(cacheName);
-                        if (oldNewConfiguration == null)
+                        CacheServerConfig serverConfig = cacheServer.GetNewConfiguration(cacheName);
+                        if (serverConfig == null)
                         {
                             OutputProvider.WriteErrorLine("Error: store does not exist. ");
                             return;
                         }
-                        ToolsUtil.VerifyClusterConfigurations(oldNewConfiguration, cacheName, null);
-                        RemoveUsersFromCacheSecurity(oldNewConfiguration, cacheName, oldSecurityConfig, verifyingAdmin);
+                        ToolsUtil.VerifyClusterConfigurations(serverConfig, cacheName, null);
+                        RemoveUsersFromCacheSecurity(serverConfig, cacheName, oldSecurityConfig, verifyingAdmin);
                     }
                 }
             }
@@ -249,7 +249,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         oldUsersList = (users != null) ? users.ToList() : null;
                         oldGroupsList = (groups != null) ? groups.ToList() : null;
 
-                        foreach (string user in _identitiesToremove)
+                        foreach (string user in _identitiesToRemove)
                         {
                             // Users are searched before groups, so if a user and a group share an
                             // Id, only the user is removed.
@@ -329,15 +329,15 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
                 try
                 {
-                    byte[] __admin = null;
-                    byte[] __adminPass = null;
+                    byte[] adminUser = null;
+                    byte[] adminPass = null;
 
                     // Encrypted credentials are sent only when both the name and the password are
                     // non-empty; otherwise null is passed.
                     if (_adminName != "" && _adminPassword != "")
                     {
-                        __admin = EncryptionUtil.Encrypt(_adminName);
-                        __adminPass = EncryptionUtil.Encrypt(_adminPassword);
+                        adminUser = EncryptionUtil.Encrypt(_adminName);
+                        adminPass = EncryptionUtil.Encrypt(_adminPassword);
                     }
                     // Raised once before the node loop, so every node receives the same version
                     // number.
@@ -355,7 +355,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                                 cacheServer = NCache.GetCacheServer(new TimeSpan(0, 0, 0, 30), true);
 
                                 OutputProvider.WriteLine("Removing identity from '{0}'.", NCache.ServerName);                               
-                                cacheServer.RegisterCache(cache, serverConfig, "", true, __admin, __adminPass, true, null);
+                                cacheServer.RegisterCache(cache, serverConfig, "", true, adminUser, adminPass, true, null);
                                 OutputProvider.WriteLine("Info: " + type + " " + UserOrGroupName + " has been removed successfully from " + NCache.ServerName + ".");
                             }
                             catch (Exception ex)
@@ -367,7 +367,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     }
                     else
                     {
-                        cacheServer.RegisterCache(cache, serverConfig, "", true, __admin, __adminPass, true, null);
+                        cacheServer.RegisterCache(cache, serverConfig, "", true, adminUser, adminPass, true, null);
                         OutputProvider.WriteLine("Info: " + type + " " + UserOrGroupName + " has been removed successfully.");
                     }
                 }
@@ -408,7 +408,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         oldUsersList = (users != null) ? users.ToList() : null;
                         oldGroupsList = (groups != null) ? groups.ToList() : null;
 
-                        foreach (string user in _identitiesToremove)
+                        foreach (string user in _identitiesToRemove)
                         {
                             if (users == null || !RemoveIdentityById(users, user))
                             {
@@ -518,12 +518,12 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 if (!VerifyAdminCredentials())
                     return;
 
-                SecurityConfig serverConfig = cacheServer.GetSecurityMap();
+                SecurityConfig securityConfig = cacheServer.GetSecurityMap();
 
-                if (serverConfig.Administrator.Users != null && serverConfig.Administrator.Users.Length != 0)
-                    _dn = ToolsUtil.GetDNOfUser(serverConfig.Administrator.Users[0]);
-                else if (serverConfig.Administrator.Groups != null && serverConfig.Administrator.Groups.Length != 0)
-                    _dn = ToolsUtil.GetDNOfGroup(serverConfig.Administrator.Groups[0]);
+                if (securityConfig.Administrator.Users != null && securityConfig.Administrator.Users.Length != 0)
+                    _dn = ToolsUtil.GetDNOfUser(securityConfig.Administrator.Users[0]);
+                else if (securityConfig.Administrator.Groups != null && securityConfig.Administrator.Groups.Length != 0)
+                    _dn = ToolsUtil.GetDNOfGroup(securityConfig.Administrator.Groups[0]);
                 else
                 {
                     if (AccessLevel == AccessLevelSecurity.Cache)
