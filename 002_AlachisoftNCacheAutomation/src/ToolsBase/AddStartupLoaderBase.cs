@@ -178,15 +178,15 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// </summary>
         public void AddStartupLoader()
         {
-            bool _isSuccessfull = true;
-            AssemblyDef _assemblyDetails = null;
+            bool isSuccessful = true;
+            AssemblyDef assemblyDetails = null;
             string failedNodes = string.Empty;
 
             try
             {
                 if (!ValidateParameters())
                 {
-                    _isSuccessfull = false;
+                    isSuccessful = false;
                     return;
                 }
 
@@ -209,7 +209,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                 catch (Exception)
                 {
                     OutputProvider.WriteErrorLine("Error: NCache service could not be contacted on server.");
-                    _isSuccessfull = false;
+                    isSuccessful = false;
                     return;
                 }
                 ToolsUtil.VerifyClusterConfigurations(cacheServer.GetNewConfiguration(CacheName), CacheName);
@@ -228,19 +228,19 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     Config.NewDom.CacheServerConfig config = cacheServer.GetNewConfiguration(CacheName);
                     if (config == null)
                     {
-                        _isSuccessfull = false;
+                        isSuccessful = false;
                         throw new Exception("Specified cache is not registered on the given server.");
                     }
 
                     try
                     {
-                        // Fills _isJava and _assemblyDetails for use below. Any failure ends the
+                        // Fills _isJava and assemblyDetails for use below. Any failure ends the
                         // command before the configuration is touched.
-                        ToolsUtil.ExtractAssembly(AssemblyPath, false, false, true, false, Class, ref _isJava, ref _assemblyDetails);
+                        ToolsUtil.ExtractAssembly(AssemblyPath, false, false, true, false, Class, ref _isJava, ref assemblyDetails);
                     }
                     catch (Exception ex)
                     {
-                        _isSuccessfull = false;
+                        isSuccessful = false;
                         OutputProvider.WriteErrorLine(ex.Message);
                         return;
                     }
@@ -249,7 +249,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     // current loader settings.
                     if (config.CacheSettings.CacheLoader != null && Class.Equals(config.CacheSettings.CacheLoader.Provider.ClassName))
                     {
-                        _isSuccessfull = false;
+                        isSuccessful = false;
                         throw new Exception("Startup Loader with the same class is already registered.");
                     }
 
@@ -277,7 +277,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                     }
                     else
                     {
-                        config.CacheSettings.CacheLoader.Provider.AssemblyName = _assemblyDetails.FullName;
+                        config.CacheSettings.CacheLoader.Provider.AssemblyName = assemblyDetails.FullName;
                         config.CacheSettings.CacheLoader.Provider.FullProviderName = Path.GetFileName(AssemblyPath);
                     }
 
@@ -316,7 +316,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                             
                                 if (cacheServer.IsRunning(CacheName) == true)
                                 {
-                                    _isSuccessfull = false;
+                                    isSuccessful = false;
                                     throw new Exception(CacheName + " is Running on " + NCache.ServerName + "\nStop the cache first and try again.");
                                 }
 
@@ -327,7 +327,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                             }
                             catch (Exception e)
                             {
-                                _isSuccessfull = false;
+                                isSuccessful = false;
                                 OutputProvider.WriteErrorLine("Failed to Add Startup Loader on '{0}'. ", NCache.ServerName);
                                 OutputProvider.WriteErrorLine("Error Detail: '{0}'. ", e.Message);
                                 failedNodes = failedNodes + "/n" + address.IpAddress.ToString();
@@ -350,7 +350,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                         }
                         catch (Exception e)
                         {
-                            _isSuccessfull = false;
+                            isSuccessful = false;
                             OutputProvider.WriteErrorLine("Failed to Add Startup Loader on '{0}'. ", cacheServer.GetClusterIP());
                             OutputProvider.WriteErrorLine("Error Detail: '{0}'. ", e.Message);
                         }
@@ -373,17 +373,17 @@ namespace Alachisoft.NCache.Automation.ToolsBase
             }
             catch (Exception e)
             {
-                _isSuccessfull = false;
+                isSuccessful = false;
                 OutputProvider.WriteErrorLine("Error: {0}", e.Message);
             }
             finally
             {
                 // No success line is printed when IsUsage is set.
-                if (_isSuccessfull && !IsUsage)
+                if (isSuccessful && !IsUsage)
                 {
                     OutputProvider.WriteLine("\nStartup Loader successfully configured.");
                 }
-                if (!_isSuccessfull)
+                if (!isSuccessful)
                 {
                     OutputProvider.WriteErrorLine("\nUnable to configure Startup Loader.");
                 }

@@ -230,7 +230,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
 
                 // This runs after the file is loaded, so any optional parameter given on the
                 // command line overrides the file's value.
-                this.InitialzeOptionalParameters();
+                this.InitializeOptionalParameters();
                 if (UpdateServerConfig)
                 {
                    
@@ -376,11 +376,11 @@ namespace Alachisoft.NCache.Automation.ToolsBase
                                             // Each server is updated independently. A failure is
                                             // reported and the loop moves on. The connection is
                                             // disposed either way.
-                                            foreach (Common.Net.Address serverIps in serverConfig.CacheDeployment.Servers.GetAllConfiguredNodes())
+                                            foreach (Common.Net.Address serverAddress in serverConfig.CacheDeployment.Servers.GetAllConfiguredNodes())
                                             {
                                                 try
                                                 {
-                                                    NCache.ServerName = serverIps.IpAddress.ToString();
+                                                    NCache.ServerName = serverAddress.IpAddress.ToString();
                                                     cacheServer = NCache.GetCacheServer(new TimeSpan(0, 0, 0, 30));
                                                     cacheServer.RegisterCache(CacheName, serverConfig, string.Empty, true, UID, Pwd, true);
                                                 }
@@ -476,7 +476,7 @@ namespace Alachisoft.NCache.Automation.ToolsBase
         /// Fills in default storage, eviction and cleanup sections only where they are missing.
         /// Explicitly given parameters then override them. Size is always written.
         /// </summary>
-        private void InitialzeOptionalParameters()
+        private void InitializeOptionalParameters()
         {
             //Storage settings
             if (clientCacheConfig.CacheSettings.Storage == null)
