@@ -1,5 +1,6 @@
 using System.Management.Automation;
 using Alachisoft.NCache.Automation.Util;
+using Alachisoft.NCache.Management;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
 {
@@ -16,7 +17,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// <summary>
         /// Starts at 8250, the management port; the cmdlets use it as it is.
         /// </summary>
-        private int _port = 8250;
+        private int _port = CacheConfigManager.NCacheTcpPort;
 
         /// <summary>
         ///  Comma-separated names or IPs of the servers whose security is changed.

@@ -1,4 +1,5 @@
 using Alachisoft.NCache.Automation.Util;
+using Alachisoft.NCache.Management;
 using System.Management.Automation;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
@@ -17,7 +18,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// Starts at 8250, the management port, so unlike the persistence cmdlets there is no -1
         /// meaning "not given".
         /// </summary>
-        int _managementPort = 8250;
+        int _managementPort = CacheConfigManager.NCacheTcpPort;
 
         /// <summary>
         ///  Specifies the name of the server on which NCache is installed.

@@ -1,4 +1,5 @@
 using Alachisoft.NCache.Automation.Util;
+using Alachisoft.NCache.Management;
 using System.Management.Automation;
 
 namespace Alachisoft.NCache.Automation.ToolsParametersBase
@@ -16,7 +17,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// <summary>
         /// Starts at 8250, so the default port goes out even if the caller never sets it.
         /// </summary>
-        int _managementPort = 8250;
+        int _managementPort = CacheConfigManager.NCacheTcpPort;
 
         /// <summary>
         ///  Specifies the name of the server on which NCache is installed.
