@@ -20,7 +20,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         private string _toolName;
 
         /// <summary>
-        /// Starts true, so the logo is suppressed unless something sets this to false.
+        /// Starts true, so NoLogo reads true when it is not given; the logo follows printLogo.
         /// </summary>
         private bool _noLogo = true;
 
@@ -69,7 +69,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
 
         /// <ShortDescription >
         /// Generate options usage dialog.
-        /// From the attributes of command line options, create a MnemonicOptionUsage
+        /// From the attributes of command line options, create a CommandParameter
         /// for each parameter (to be displayed when -h is used).
         /// </ShortDescription>
         public virtual string GenerateOptionUsage()
