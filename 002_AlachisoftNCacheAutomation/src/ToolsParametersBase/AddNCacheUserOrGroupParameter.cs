@@ -13,7 +13,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// null check when no cache is given.
         /// </summary>
         private string _cacheId = string.Empty;
-        private string _userOrGroupNamep = string.Empty;
+        private string _userOrGroupName = string.Empty;
         /// <summary>
         /// Stays null until the caller binds a value; the parameter is mandatory, so a normal call
         /// always sets it.
@@ -39,10 +39,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("uogn", "user-or-group-name", "Specifies the name of the user or group being added.")]
         public string UserOrGroupName
         {
-            // The getter and setter use the field with the trailing p, not the property name, so a
-            // search for the property's name misses this field.
-            get { return _userOrGroupNamep; } 
-            set { _userOrGroupNamep = value; }
+            get { return _userOrGroupName; } 
+            set { _userOrGroupName = value; }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// <summary>
         /// False unless the Optimistic switch is passed.
         /// </summary>
-        bool _IsOptimistic;
+        bool _isOptimistic;
         string _clientNode = string.Empty;
         int _cleanupInterval = -1;
 		/// <summary>
@@ -195,8 +195,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         {
             // SwitchParameter converts implicitly to and from bool, so the field keeps only
             // whether the switch was set.
-            get { return _IsOptimistic; }
-            set { _IsOptimistic = value; }
+            get { return _isOptimistic; }
+            set { _isOptimistic = value; }
         }
 
 

@@ -9,7 +9,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     /// </summary>
     public class DeployProviderParameters : ParameterBase
     {
-        private string _AssemblyPath = "";
+        private string _assemblyPath = "";
         string _class = String.Empty;
         string _cacheId = String.Empty;
         string _server = String.Empty;
@@ -29,8 +29,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("ap", "assembly-path", "Specifies the path of the assembly to be imported.", isFlag: false)]
         public string AssemblyPath
         {
-            get { return _AssemblyPath; }
-            set { _AssemblyPath = value; }
+            get { return _assemblyPath; }
+            set { _assemblyPath = value; }
         }
 
         /// <summary>

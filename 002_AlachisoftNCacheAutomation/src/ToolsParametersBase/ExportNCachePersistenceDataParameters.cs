@@ -15,7 +15,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         private string _type = string.Empty;
         private PSCredential _credential;
 
-        private string _cacheServer = string.Empty;
+        private string _server = string.Empty;
         /// <summary>
         /// -1 marks the port as not given; the 8250 named in the help text is not stored here.
         /// </summary>
@@ -43,8 +43,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         public string Server
         {
             // Holds the raw comma-separated text; it is not split here.
-            get { return _cacheServer; }
-            set { _cacheServer = value; }
+            get { return _server; }
+            set { _server = value; }
         }
 
         /// <summary>

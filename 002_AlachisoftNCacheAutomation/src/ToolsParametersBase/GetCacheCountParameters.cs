@@ -11,7 +11,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         string _userId = String.Empty;
         string _password = String.Empty;
         string _server = String.Empty;
-        string s_cacheId = "";
+        string _cacheId = "";
 
         [System.Management.Automation.Parameter(Position = 0,
                                                 Mandatory = true,
@@ -21,8 +21,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("n", "name", "Specifies the name of the cache.", false, true)]
         public string Name
         {
-            get { return s_cacheId; }
-            set { s_cacheId = value; }
+            get { return _cacheId; }
+            set { _cacheId = value; }
         }
 
 

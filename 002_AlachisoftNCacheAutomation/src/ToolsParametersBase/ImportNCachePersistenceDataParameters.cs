@@ -10,7 +10,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     {
         private string _cacheName = string.Empty;
         private string _path = string.Empty;
-        private string _cacheServer = string.Empty;
+        private string _servers = string.Empty;
         /// <summary>
         /// -1 marks the port as not given; the cmdlet then uses the default port.
         /// </summary>
@@ -56,8 +56,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("s", "servers", "Specifies the cache server names/ips, separated by commas e.g. 203.0.113.10,203.0.113.9. The first one that can read the path imports the data. The default is the local machine.", null, false)]
         public string Servers
         {
-            get { return _cacheServer; }
-            set { _cacheServer = value; }
+            get { return _servers; }
+            set { _servers = value; }
         }
 
         [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true, HelpMessage = "Specifies the port on which the cache server is listening. Default port is 8250.")]

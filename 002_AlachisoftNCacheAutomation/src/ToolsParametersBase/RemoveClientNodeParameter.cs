@@ -13,7 +13,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// <summary>
         /// Backs the ClientNode property.
         /// </summary>
-        string _clientCacheId = String.Empty;
+        string _clientNode = String.Empty;
         /// <summary>
         /// -1 is outside the valid port range and marks the port as not given.
         /// </summary>
@@ -61,8 +61,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("", "client-node", "Specifies a client node where the NCache service is running.", null, false)]
         public string ClientNode
         {
-            get { return _clientCacheId; }
-            set { _clientCacheId = value; }
+            get { return _clientNode; }
+            set { _clientNode = value; }
         }
 
 

@@ -9,7 +9,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     public class RemoveNCacheUserOrGroupParameters : SecurityParametersBase
     {
         private string _cacheId = string.Empty;
-        private string _userOrGroupNamep = string.Empty;
+        private string _userOrGroupName = string.Empty;
         private AccessLevelSecurity? _accessLevel;
         /// <summary>
         /// This field is never used by any member shown here.
@@ -36,8 +36,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         {
             // The PowerShell help text for this parameter says "added", while the CLI help says
             // "removed".
-            get { return _userOrGroupNamep; }
-            set { _userOrGroupNamep = value; }
+            get { return _userOrGroupName; }
+            set { _userOrGroupName = value; }
         }
 
         /// <summary>

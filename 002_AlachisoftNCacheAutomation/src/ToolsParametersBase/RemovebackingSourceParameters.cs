@@ -16,7 +16,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         /// -1 is outside the valid port range and marks the port as not given.
         /// </summary>
         int _port = -1;
-        string _providorName = String.Empty;
+        string _providerName = String.Empty;
         bool _readthru = false;
         bool _writethru = false;
 
@@ -92,8 +92,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         [CLIArgument("pn", "provider-name", "Specifies the provider name.", null, false)]
         public string ProviderName
         {
-            get { return _providorName; }
-            set { _providorName = value; }
+            get { return _providerName; }
+            set { _providerName = value; }
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     public class ResumeNCacheDataPersistenceParameters : ParameterBase
     {
 
-        private string _cacheServer = string.Empty;
+        private string _servers = string.Empty;
         /// <summary>
         /// -1 marks the port as not given; the 8250 named in the help text is not stored here.
         /// </summary>
@@ -41,8 +41,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         public string Servers
         {
             // Holds the raw comma-separated text, with the CLI name "server" in the singular.
-            get { return _cacheServer; }
-            set { _cacheServer = value; }
+            get { return _servers; }
+            set { _servers = value; }
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
     /// </summary>
     public class SuspendNCacheDataPersistenceParameters : ParameterBase
     {
-        private string _cacheServer = string.Empty;
+        private string _servers = string.Empty;
         /// <summary>
         /// -1 marks the port as not given; the 8250 named in the help text is not stored here.
         /// </summary>
@@ -37,8 +37,8 @@ namespace Alachisoft.NCache.Automation.ToolsParametersBase
         public string Servers
         {
             // The CLI name here is "servers", while the resume cmdlet uses "server".
-            get { return _cacheServer; }
-            set { _cacheServer = value; }
+            get { return _servers; }
+            set { _servers = value; }
         }
 
         /// <summary>
